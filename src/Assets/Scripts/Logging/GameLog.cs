@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Logging
+{
+    public class GameLog
+    {
+    }
+}
