@@ -12,7 +12,7 @@ namespace UnityEngine
     public class Object
     {
         private static int nextId;
-        internal readonly int id = ++nextId;
+        internal int id = ++nextId;
         internal bool destroyed;
 
         public virtual string name { get; set; }
@@ -123,6 +123,7 @@ namespace UnityEngine
             {
                 var clone = (Component)component.MemberwiseClone();
                 clone.destroyed = false;
+                clone.id = ++nextId;
                 if (clone is Behaviour behaviour)
                 {
                     behaviour.awoken = false;
