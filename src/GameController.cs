@@ -280,7 +280,7 @@ public class GameController : MonoBehaviour
                                 {
                                     //for the end of the line
                                     finalPosition = moveTilesAction.oppositeEntryPoint.transform.position;
-                                    tilePosition = 0;   //irrelevant for the end of the line
+                                    tilePosition = 49;   //the tile pushed off the end becomes the spare
                                 }
                                 else
                                 {
@@ -1296,7 +1296,6 @@ public class GameController : MonoBehaviour
     {
         PlayerArtifact card = m_ActivePlayers[player - 1].cards.Where(x => !x.complete).FirstOrDefault();
         var totalCards = m_ActivePlayers[player - 1].retrievedCards.Count();
-        var cardCount = m_ActivePlayers[player - 1].cards.Where(x => x.complete == true).Count();
         if (!reset)
         {
             card.complete = true;
@@ -1314,6 +1313,7 @@ public class GameController : MonoBehaviour
             ActivatePlayerActiveArtifact(player);
             AddScore(player, 100);
         }
+        var cardCount = m_ActivePlayers[player - 1].cards.Where(x => x.complete == true).Count();
         var playerCard = GameObject.FindGameObjectWithTag("Player" + player + "Card");
         var playerCardComp = playerCard.GetComponent<Text>();
         PlayerArtifact newCard = m_ActivePlayers[player - 1].cards.Where(x => !x.complete && (!this.devMode || cardCount == 0)).FirstOrDefault();
