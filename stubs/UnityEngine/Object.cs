@@ -283,7 +283,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => gameObject.tag == tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
     }
@@ -351,9 +350,6 @@ namespace UnityEngine
             var local = Quaternion.Inverse(rotation) * (point - position);
             return new Vector3(scale.x == 0 ? 0 : local.x / scale.x, scale.y == 0 ? 0 : local.y / scale.y, scale.z == 0 ? 0 : local.z / scale.z);
         }
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         /// <summary>
         /// A direct child by name, active or not.

@@ -182,6 +182,7 @@ namespace Game.Tests
             Step(KeyCode.D);
             Assert.Equal(("100", cards.Last().name), (Text("Player1Score"), Text("Player1Card")));
             Assert.Null(GameObject.Find(cards[0].name));
+            Assert.True(Controller.m_ArtifactAudio.isPlaying);
             var label = GameObject.FindGameObjectsWithTag("ArtifactLabel").Single();
             Assert.Equal(("Player1BG", cards[0].name), (label.transform.parent.name, label.GetComponent<Text>().text));
             Assert.Equal("Use", label.GetComponentInChildren<Button>().GetComponentInChildren<Text>().text);
