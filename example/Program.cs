@@ -78,8 +78,16 @@ namespace Example
                     break;
                 case "mouse":
                     var button = (int)Number(name);
-                    Check(button >= 0 && button <= 2, "mouse 0|1|2 [SECONDS]");
-                    Hold(held => Input.SetMouseButton(button, held), w);
+                    Check(button >= 0 && button <= 2, "mouse 0|1|2 [SECONDS|down|up]");
+                    if (w.Length > 2 && (w[2] == "down" || w[2] == "up"))
+                    {
+                        Input.SetMouseButton(button, w[2] == "down");
+                        Host.Frame();
+                    }
+                    else
+                    {
+                        Hold(held => Input.SetMouseButton(button, held), w);
+                    }
                     break;
                 case "point":
                     Input.mousePosition = Camera.main.WorldToScreenPoint(Find<Transform>(name).position);
@@ -195,7 +203,9 @@ namespace Example
                         grid[y][x] = grid[y + 1][x + 1];
                     }
                     grid[y + 1][x + 1] = (char)('0' + movement.m_PlayerNumber);
-                    pieces += "  " + movement.m_PlayerNumber + " " + piece.name + " at " + movement.position;
+                    pieces += "  " + movement.m_PlayerNumber + " " + piece.name + " at " + movement.position
+                        + " facing " + Round(piece.transform.rotation.eulerAngles.y)
+                        + " label " + Round(piece.GetComponentInChildren<UIDirectionControl>().transform.rotation.eulerAngles.y);
                 }
             }
             Console.WriteLine("      v     v     v");
@@ -207,6 +217,14 @@ namespace Example
             }
             Console.WriteLine("      ^     ^     ^");
             Console.WriteLine("pieces:" + pieces);
+            var camera = Camera.main.transform;
+            Console.WriteLine("camera: (" + Round(camera.position.x) + ", " + Round(camera.position.y) + ", " + Round(camera.position.z)
+                + ") tilt " + Round(camera.rotation.eulerAngles.x));
+        }
+
+        static string Round(float value)
+        {
+            return Math.Round(value, 2).ToString(CultureInfo.InvariantCulture);
         }
 
         // Where board index i (49: the spare) starts in the drawing.
