@@ -104,7 +104,8 @@ namespace Example
             go.transform.rotation = Quaternion.Euler(60, 0, 0);
             var camera = go.AddComponent<Camera>();
             camera.orthographicSize = 5;
-            go.AddComponent<CameraController>().speed = 10;
+            // 4 degrees a wheel notch: the tilt limits stop the zoom with the camera above the board.
+            go.AddComponent<CameraController>().speed = 40;
 
             // Its y range bounds the camera's z: from -8 to 2 with this offset.
             var bounds = Obj("CameraBounds");

@@ -39,14 +39,14 @@ public class CameraController : MonoBehaviour
                 float scroll = Input.GetAxis("Mouse ScrollWheel");
                 // The camera moves up and back by the same amount and also pitches. A scroll of
                 // 0.1 with step 10 moves it 1 unit on y and on z.
-                transform.Translate(0, scroll * zoomStepY, scroll * zoomStepY, Space.World);
+                transform.Translate(0, -scroll * zoomStepY, scroll * zoomStepY, Space.World);
                 transform.Rotate(new Vector3(scroll * speed, 0, 0));
             }
 
             if (Input.GetAxis("Mouse ScrollWheel") > 0f && yValue < (0.688f))
             {
                 float scroll = Input.GetAxis("Mouse ScrollWheel");
-                transform.Translate(0, scroll * zoomStepY, scroll * zoomStepY, Space.World);
+                transform.Translate(0, -scroll * zoomStepY, scroll * zoomStepY, Space.World);
                 transform.Rotate(new Vector3(scroll * speed, 0, 0));
             }
         }

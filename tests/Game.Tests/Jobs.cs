@@ -334,18 +334,18 @@ namespace Game.Tests
             Until(3.2f);
             var camera = Camera.main.transform;
             Scroll(0.1f);
-            Near(new Vector3(0, 9.66f, -4), camera.position);
-            Assert.Equal(61, camera.rotation.eulerAngles.x, 1);
+            Near(new Vector3(0, 7.66f, -4), camera.position);
+            Assert.Equal(64, camera.rotation.eulerAngles.x, 1);
             for (var i = 0; i < 40; i++)
             {
                 Scroll(0.1f);
             }
-            Assert.Equal((87, 2), (Math.Round(camera.rotation.eulerAngles.x, 1), Math.Round(camera.position.z, 2)));
+            Assert.Equal((88, 2), (Math.Round(camera.rotation.eulerAngles.x, 1), Math.Round(camera.position.z, 2)));
             for (var i = 0; i < 60; i++)
             {
                 Scroll(-0.1f);
             }
-            Assert.Equal((51, -8), (Math.Round(camera.rotation.eulerAngles.x, 1), Math.Round(camera.position.z, 2)));
+            Assert.Equal((48, -8), (Math.Round(camera.rotation.eulerAngles.x, 1), Math.Round(camera.position.z, 2)));
 
             Input.mousePosition = new Vector3(960, 540, 0);
             Input.SetMouseButton(2, true);
