@@ -155,6 +155,7 @@ namespace Game.Tests
             Sides(Tile(3), "NES"); // closed to the west
             Step(KeyCode.D);
             Assert.Equal(1, piece.position);
+            Assert.InRange(piece.m_MovementAudio.pitch, 0.8f, 1.2f);
             Step(KeyCode.D);
             Assert.Equal((2, 2), (piece.position, player.position));
             Near(new Vector3(-1, 0.4f, 3), piece.transform.position);

@@ -62,6 +62,10 @@ namespace Assets.Scripts
         {
             m_MovementAxisName = "Vertical";
             m_TurnAxisName = "Horizontal";
+            if (m_MovementAudio != null)
+            {
+                m_OriginalPitch = m_MovementAudio.pitch;
+            }
 
             //Identify gameController GameObject and retrieve its script component
             GameObject gameControllerObject = GameObject.FindWithTag("GameController");
