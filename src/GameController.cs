@@ -295,11 +295,9 @@ public class GameController : MonoBehaviour
                             this.startedMoveTiles = true;
                             // The lerp factor restarts for every push.
                             t = 0;
+                            this.lastEntryPoint = this.moveTilesAction.oppositeEntryPoint.name;
                         }
                     }
-                    // Recorded even when the spare tile was rotating or missing and no slide
-                    // started.
-                    this.lastEntryPoint = this.moveTilesAction.oppositeEntryPoint.name;
                 }
             }
         }
@@ -499,6 +497,7 @@ public class GameController : MonoBehaviour
         var closeButton = GameObject.Find("CloseButton");
         var closeButtonComp = closeButton.GetComponent<Button>();
         closeButtonComp.interactable = true;
+        closeButtonComp.onClick.RemoveListener(CloseButtonOnClick);
         closeButtonComp.onClick.AddListener(CloseButtonOnClick);
 
     }
@@ -795,7 +794,7 @@ public class GameController : MonoBehaviour
                 }
                 else
                 {
-                    color = new Color(100, 100, 100, 0.8f);
+                    color = new Color(100 / 255f, 100 / 255f, 100 / 255f, 0.8f);
                 }
                 playerPanelComp.color = new Color(color.r, color.g, color.b, 0.8f);
             }
@@ -1041,7 +1040,7 @@ public class GameController : MonoBehaviour
 
                 Slider ndPlayerScoreGaugeStillder = playerScoreGauge.GetComponent<Slider>();
 
-                ColorBlock cb = new ColorBlock();
+                ColorBlock cb = ndPlayerScoreGaugeStillder.colors;
                 cb.normalColor = player.m_PlayerColor;
                 ndPlayerScoreGaugeStillder.colors = cb;
 

@@ -56,6 +56,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
+        public void RemoveListener(UnityAction call) => listeners.Remove(call);
+
         public void Invoke() => new List<UnityAction>(listeners).ForEach(x => x());
     }
 }
