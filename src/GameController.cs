@@ -248,7 +248,7 @@ public class GameController : MonoBehaviour
                 {
                     this.moveTilesAction = this.gameHelper.GetTilesToMove(this.entryPoint.name);
                     TileController tileController;
-                    var placementTile = GameObject.FindWithTag("Placement");
+                    var placementTile = GameObject.FindWithTag(Constants.PLACEMENT_TILE);
                     if (placementTile != null)
                     {
                         tileController = (TileController)placementTile.GetComponent("TileController");
@@ -385,7 +385,7 @@ public class GameController : MonoBehaviour
         // spawns minus 12 fixed), and the 34th of them, index 49, becomes the placement tile.
         placementTileController.position = 49;
         placementTileController.rotationSpeed = this.rotationSpeed;
-        placementTile.tag = "Placement";
+        placementTile.tag = Constants.PLACEMENT_TILE;
         // The helper's map is rebuilt only after every controller holds its new index.
         gameHelper.RemapTiles(this.moveTilesAction);
     }
@@ -617,7 +617,7 @@ public class GameController : MonoBehaviour
                         tileController.role = TileRole.Placement;
                         tileController.screenCamera = this.mainCamera;
                         tileController.rotationSpeed = this.rotationSpeed;
-                        instance.tag = "Placement";
+                        instance.tag = Constants.PLACEMENT_TILE;
                     }
                     // The tile model is a child of the generic tile object, so it rotates and
                     // slides with it.
@@ -706,7 +706,7 @@ public class GameController : MonoBehaviour
             }
         }
         // Covers the spare, which may also be in the list.
-        var placementTile = GameObject.FindGameObjectWithTag("Placement");
+        var placementTile = GameObject.FindGameObjectWithTag(Constants.PLACEMENT_TILE);
         if (placementTile != null)
         {
             Destroy(placementTile);
@@ -809,7 +809,7 @@ public class GameController : MonoBehaviour
                 yield return m_StartWait;
                 m_MessageText.text = string.Empty;
                 m_MessagePanel.SetActive(false);
-                this.StatusText("Press Space or Enter to play your cards", false, false);
+                this.StatusText(Constants.PLAYER_CARDS_TEXT, false, false);
                 yield return PlayTreasureCards();
                 this.StatusText(string.Empty, true, false);
                 DisablePlayerCards(activePlayer);
@@ -818,7 +818,7 @@ public class GameController : MonoBehaviour
             // Cleared before the prompt, so a slide left over from an earlier turn cannot skip
             // this wait.
             this.tilePlaced = false;
-            this.StatusText("Left click on an entry point to place your tile. Right click to spin your tile. Hold scroll wheel button down to pan. Scroll wheel to change angle", false, false);
+            this.StatusText(Constants.PLAYER_PLACE_TILE_TEXT, false, false);
             this.m_MessagePanel.SetActive(true);
             this.m_MessageText.text = this.m_ActivePlayers[activePlayer].m_Instance.name + " place your tile";
             yield return m_StartWait;
@@ -831,7 +831,7 @@ public class GameController : MonoBehaviour
             this.m_MessagePanel.SetActive(true);
             this.m_MessageText.text = this.m_ActivePlayers[activePlayer].m_Instance.name + " move your player";
             EnablePlayerControl(activePlayer);
-            this.StatusText("Press Space or Enter to end your turn", false, true);
+            this.StatusText(Constants.PLAYER_TURN_TEXT, false, true);
             yield return m_StartWait;
             m_MessageText.text = string.Empty;
             m_MessagePanel.SetActive(false);
@@ -980,9 +980,9 @@ public class GameController : MonoBehaviour
         switch (action)
         {
             case ScoringAction.RoundWinner:
-                return "Round winner";
+                return Constants.ROUND_WINNER_TEXT;
             case ScoringAction.NoCardsPlayed:
-                return "Cards played";
+                return Constants.CARD_PLAYED_TEXT;
         }
         return string.Empty;
     }
@@ -1121,20 +1121,20 @@ public class GameController : MonoBehaviour
                         break;
                     case ScoringAction.RoundWinner:
                         {
-                            scoringCategoryTextText.text = string.Format("{0} {1} points", GetScoringActionText(action), 1000);
+                            scoringCategoryTextText.text = string.Format("{0} {1} points", GetScoringActionText(action), Constants.ROUND_WINNER_SCORE);
                             if (this.m_RoundWinner.m_PlayerNumber == player.m_PlayerNumber)
                             {
-                                AddScore(player.m_PlayerNumber, 1000);
+                                AddScore(player.m_PlayerNumber, Constants.ROUND_WINNER_SCORE);
                             }
                         }
                         break;
                     case ScoringAction.NoCardsPlayed:
                         {
-                            scoringCategoryTextText.text = string.Format("{0} {1} points", GetScoringActionText(action), 50);
+                            scoringCategoryTextText.text = string.Format("{0} {1} points", GetScoringActionText(action), Constants.CARD_PLAYED_SCORE);
                             
                             // 50 points for each card marked used.
                             AddScore(player.m_PlayerNumber, player.cards.Where(x=>x.used)
-                                .Count() * 50);
+                                .Count() * Constants.CARD_PLAYED_SCORE);
                         }
                         break;
                 }
@@ -1310,7 +1310,7 @@ public class GameController : MonoBehaviour
             useButton.onClick.AddListener(delegate { this.PlayCardOnClick(newArtifactLabelText.text, player, useButton); });
             DeactivateActiveArtifact();
             ActivatePlayerActiveArtifact(player);
-            AddScore(player, 100);
+            AddScore(player, Constants.ARTIFACT_COLLECTION_SCORE);
         }
         var cardCount = m_ActivePlayers[player - 1].cards.Where(x => x.complete == true).Count();
         var playerCard = GameObject.FindGameObjectWithTag("Player" + player + "Card");
@@ -1322,7 +1322,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            playerCardComp.text = "Escape the labyrinth!";
+            playerCardComp.text = Constants.ESCAPE_THE_LABYRINTH;
         }
     }
 
