@@ -29,12 +29,12 @@ public class CameraController : MonoBehaviour
     {
         if (gameController.gamePlaying)
         {
-            float yValue = transform.rotation.x;
+            float rotationX = transform.rotation.x;
             Vector3 currentPosition = transform.position;
 
             // Zoom out is allowed only while rotation.x stays above 0.438, and zoom in only while
             // it stays below 0.688.
-            if (Input.GetAxis("Mouse ScrollWheel") < 0f && yValue > (0.438f))
+            if (Input.GetAxis("Mouse ScrollWheel") < 0f && rotationX > (0.438f))
             {
                 float scroll = Input.GetAxis("Mouse ScrollWheel");
                 // The camera moves up and back by the same amount and also pitches. A scroll of
@@ -43,7 +43,7 @@ public class CameraController : MonoBehaviour
                 transform.Rotate(new Vector3(scroll * speed, 0, 0));
             }
 
-            if (Input.GetAxis("Mouse ScrollWheel") > 0f && yValue < (0.688f))
+            if (Input.GetAxis("Mouse ScrollWheel") > 0f && rotationX < (0.688f))
             {
                 float scroll = Input.GetAxis("Mouse ScrollWheel");
                 transform.Translate(0, -scroll * zoomStepY, scroll * zoomStepY, Space.World);

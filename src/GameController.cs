@@ -136,8 +136,8 @@ public class GameController : MonoBehaviour
     {
         GameOptions.RoundsToWinGame = 2;
         GameOptions.EnableCrossroadsTile = true;
-        var devMetoggle = GameObject.Find("DevModeToggle");
-        var devModeComp = devMetoggle.GetComponent<Toggle>();
+        var devModeToggle = GameObject.Find("DevModeToggle");
+        var devModeComp = devModeToggle.GetComponent<Toggle>();
         if (devModeComp != null)
         {
             this.devMode = devModeComp.isOn;
@@ -949,12 +949,12 @@ public class GameController : MonoBehaviour
                 var starRt = this.star.transform.GetComponent<RectTransform>();
                 // Each star is shifted by half a star width times its index, even indexes left and
                 // odd right. With a 40-wide star the shifts are 0, +20, −40, +60.
-                var starRtWidth = starRt.rect.width / 2f;
+                var starHalfWidth = starRt.rect.width / 2f;
                 Instantiate(this.star, playerPanel.transform);
                 var stars = playerPanel.GetComponentsInChildren<Image>().Where(x => x.name.StartsWith("StarImage")).ToArray();
                 for (var ii = 0; ii < stars.Count(); ii++)
                 {
-                    var offset = starRtWidth * ii;
+                    var offset = starHalfWidth * ii;
                     var starTransform = stars[ii].transform.localPosition;
                     if (ii % 2 == 0)
                     {
@@ -1013,10 +1013,10 @@ public class GameController : MonoBehaviour
         var message = EndMessage();
         if (m_GameWinner != null)
         {
-            var buttonText = GameObject.Find("NextRoundButton");
-            if (buttonText != null)
+            var nextRoundButton = GameObject.Find("NextRoundButton");
+            if (nextRoundButton != null)
             {
-                var buttonTextComp = buttonText.GetComponentInChildren<Text>();
+                var buttonTextComp = nextRoundButton.GetComponentInChildren<Text>();
                 buttonTextComp.text = "End Game";
             }
         }
@@ -1038,15 +1038,15 @@ public class GameController : MonoBehaviour
                 Transform playerScoreGaugeScoreTextxform = newPlayerScoreGaugePanel.transform.Find("PlayerScoreGaugeScoreText");
                 Transform playerScoreGaugePlayerTextxform = newPlayerScoreGaugePanel.transform.Find("PlayerScoreGaugePlayerText");
 
-                Slider ndPlayerScoreGaugeStillder = playerScoreGauge.GetComponent<Slider>();
+                Slider playerScoreGaugeSlider = playerScoreGauge.GetComponent<Slider>();
 
-                ColorBlock cb = ndPlayerScoreGaugeStillder.colors;
+                ColorBlock cb = playerScoreGaugeSlider.colors;
                 cb.normalColor = player.m_PlayerColor;
-                ndPlayerScoreGaugeStillder.colors = cb;
+                playerScoreGaugeSlider.colors = cb;
 
-                Transform playerSliderHandle = ndPlayerScoreGaugeStillder.transform.Find("Background");
-                Image playerSliderHandle2 = playerSliderHandle.GetComponent<Image>();
-                playerSliderHandle2.color = player.m_PlayerColor;
+                Transform playerSliderBackground = playerScoreGaugeSlider.transform.Find("Background");
+                Image playerSliderBackgroundImage = playerSliderBackground.GetComponent<Image>();
+                playerSliderBackgroundImage.color = player.m_PlayerColor;
 
 
                 newPlayerScoreGaugePanel.name = string.Format("Player{0}ScoreGaugePanel", player.m_PlayerNumber);
@@ -1061,37 +1061,37 @@ public class GameController : MonoBehaviour
             }
 
             // Spreads the gauges 90 units apart around x 0, for one to four players.
-            var roundEndSriptGangePanels = roundEndCanvasPanelxform.GetComponentsInChildren<RectTransform>().Where(x => x.name.ToString().EndsWith("ScoreGaugePanel") && x.gameObject.activeSelf).ToArray();
+            var roundEndScoreGaugePanels = roundEndCanvasPanelxform.GetComponentsInChildren<RectTransform>().Where(x => x.name.ToString().EndsWith("ScoreGaugePanel") && x.gameObject.activeSelf).ToArray();
 
-            switch (roundEndSriptGangePanels.Count())
+            switch (roundEndScoreGaugePanels.Count())
             {
                 case 1:
-                    var onlyPanelTransform = roundEndSriptGangePanels[0].transform.localPosition;
-                    roundEndSriptGangePanels[0].transform.localPosition = new Vector3(0f, onlyPanelTransform.y, onlyPanelTransform.z);
+                    var onlyPanelTransform = roundEndScoreGaugePanels[0].transform.localPosition;
+                    roundEndScoreGaugePanels[0].transform.localPosition = new Vector3(0f, onlyPanelTransform.y, onlyPanelTransform.z);
                 break;
                 case 2:
-                    var firstOfTwoPanelTransform = roundEndSriptGangePanels[0].transform.localPosition;
-                    var secondOfTwoPanelTransform = roundEndSriptGangePanels[1].transform.localPosition;
-                    roundEndSriptGangePanels[0].transform.localPosition = new Vector3(-45f, firstOfTwoPanelTransform.y, firstOfTwoPanelTransform.z);
-                    roundEndSriptGangePanels[1].transform.localPosition = new Vector3(45f, secondOfTwoPanelTransform.y, secondOfTwoPanelTransform.z);
+                    var firstOfTwoPanelTransform = roundEndScoreGaugePanels[0].transform.localPosition;
+                    var secondOfTwoPanelTransform = roundEndScoreGaugePanels[1].transform.localPosition;
+                    roundEndScoreGaugePanels[0].transform.localPosition = new Vector3(-45f, firstOfTwoPanelTransform.y, firstOfTwoPanelTransform.z);
+                    roundEndScoreGaugePanels[1].transform.localPosition = new Vector3(45f, secondOfTwoPanelTransform.y, secondOfTwoPanelTransform.z);
                     break;
                 case 3:
-                    var firstOfThreePanelTransform = roundEndSriptGangePanels[0].transform.localPosition;
-                    var secondOfThreePanelTransform = roundEndSriptGangePanels[1].transform.localPosition;
-                    var thirdOfThreePanelTransform = roundEndSriptGangePanels[2].transform.localPosition;
-                    roundEndSriptGangePanels[0].transform.localPosition = new Vector3(-85f, firstOfThreePanelTransform.y, firstOfThreePanelTransform.z);
-                    roundEndSriptGangePanels[1].transform.localPosition = new Vector3(0f, secondOfThreePanelTransform.y, secondOfThreePanelTransform.z);
-                    roundEndSriptGangePanels[2].transform.localPosition = new Vector3(85f, thirdOfThreePanelTransform.y, thirdOfThreePanelTransform.z);
+                    var firstOfThreePanelTransform = roundEndScoreGaugePanels[0].transform.localPosition;
+                    var secondOfThreePanelTransform = roundEndScoreGaugePanels[1].transform.localPosition;
+                    var thirdOfThreePanelTransform = roundEndScoreGaugePanels[2].transform.localPosition;
+                    roundEndScoreGaugePanels[0].transform.localPosition = new Vector3(-85f, firstOfThreePanelTransform.y, firstOfThreePanelTransform.z);
+                    roundEndScoreGaugePanels[1].transform.localPosition = new Vector3(0f, secondOfThreePanelTransform.y, secondOfThreePanelTransform.z);
+                    roundEndScoreGaugePanels[2].transform.localPosition = new Vector3(85f, thirdOfThreePanelTransform.y, thirdOfThreePanelTransform.z);
                     break;
                 case 4:
-                    var firstOfFourPanelTransform = roundEndSriptGangePanels[0].transform.localPosition;
-                    var secondOfFourPanelTransform = roundEndSriptGangePanels[1].transform.localPosition;
-                    var thirdOfFourPanelTransform = roundEndSriptGangePanels[2].transform.localPosition;
-                    var fourthOfFourPanelTransform = roundEndSriptGangePanels[3].transform.localPosition;
-                    roundEndSriptGangePanels[0].transform.localPosition = new Vector3(-135f, firstOfFourPanelTransform.y, firstOfFourPanelTransform.z);
-                    roundEndSriptGangePanels[1].transform.localPosition = new Vector3(-45f, secondOfFourPanelTransform.y, secondOfFourPanelTransform.z);
-                    roundEndSriptGangePanels[2].transform.localPosition = new Vector3(45f, thirdOfFourPanelTransform.y, thirdOfFourPanelTransform.z);
-                    roundEndSriptGangePanels[3].transform.localPosition = new Vector3(135f, fourthOfFourPanelTransform.y, fourthOfFourPanelTransform.z);
+                    var firstOfFourPanelTransform = roundEndScoreGaugePanels[0].transform.localPosition;
+                    var secondOfFourPanelTransform = roundEndScoreGaugePanels[1].transform.localPosition;
+                    var thirdOfFourPanelTransform = roundEndScoreGaugePanels[2].transform.localPosition;
+                    var fourthOfFourPanelTransform = roundEndScoreGaugePanels[3].transform.localPosition;
+                    roundEndScoreGaugePanels[0].transform.localPosition = new Vector3(-135f, firstOfFourPanelTransform.y, firstOfFourPanelTransform.z);
+                    roundEndScoreGaugePanels[1].transform.localPosition = new Vector3(-45f, secondOfFourPanelTransform.y, secondOfFourPanelTransform.z);
+                    roundEndScoreGaugePanels[2].transform.localPosition = new Vector3(45f, thirdOfFourPanelTransform.y, thirdOfFourPanelTransform.z);
+                    roundEndScoreGaugePanels[3].transform.localPosition = new Vector3(135f, fourthOfFourPanelTransform.y, fourthOfFourPanelTransform.z);
                     break;
             }
         }

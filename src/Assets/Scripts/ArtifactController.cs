@@ -48,27 +48,27 @@ namespace Assets.Scripts
                     var evap = gameController.evaporate;
                     // Instantiated copies carry the "(Clone)" suffix, so this looks for the
                     // spawned evaporate effect beside this artifact.
-                    var findTile = base.gameObject.transform.parent.Find(evap.name + "(Clone)");
-                    var textTilePos = base.gameObject.transform.parent.GetComponentInChildren<TextMesh>();
+                    var evaporateEffect = base.gameObject.transform.parent.Find(evap.name + "(Clone)");
+                    var artifactNameText = base.gameObject.transform.parent.GetComponentInChildren<TextMesh>();
 
                     tileSource.clip = artifactRetrieved;
                     // Playback starts 0.3 seconds into the clip.
                     tileSource.time = 0.3f;
                     tileSource.Play();
 
-                    if (findTile != null)
+                    if (evaporateEffect != null)
                     {
-                        var particles = findTile.GetComponent<ParticleSystem>();
+                        var particles = evaporateEffect.GetComponent<ParticleSystem>();
                         if (particles != null)
                         {
-                            findTile.gameObject.transform.parent = null;
+                            evaporateEffect.gameObject.transform.parent = null;
                             particles.Play();
                         }
                     }
 
-                    if (textTilePos != null)
+                    if (artifactNameText != null)
                     {
-                        Destroy(textTilePos);
+                        Destroy(artifactNameText);
                     }
 
                     // Deactivating also disables this collider, so the artifact cannot be
