@@ -308,9 +308,8 @@ public class GameController : MonoBehaviour
         {
             for (var i = 0; i < this.moveTilesAction.tilesToMove.Count; i++)
             {
-                Vector3 pos = new Vector3();
                 var tile = this.moveTilesAction.tilesToMove[i];
-                pos = this.positionList[i + 1].position;
+                var pos = this.positionList[i + 1].position;
                 switch (this.moveTilesAction.direction)
                 {
                     case Direction.West:
@@ -1061,7 +1060,7 @@ public class GameController : MonoBehaviour
             }
 
             // Spreads the gauges 90 units apart around x 0, for one to four players.
-            var roundEndScoreGaugePanels = roundEndCanvasPanelxform.GetComponentsInChildren<RectTransform>().Where(x => x.name.ToString().EndsWith("ScoreGaugePanel") && x.gameObject.activeSelf).ToArray();
+            var roundEndScoreGaugePanels = roundEndCanvasPanelxform.GetComponentsInChildren<RectTransform>().Where(x => x.name.EndsWith("ScoreGaugePanel") && x.gameObject.activeSelf).ToArray();
 
             switch (roundEndScoreGaugePanels.Count())
             {

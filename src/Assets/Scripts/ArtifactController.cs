@@ -45,10 +45,9 @@ namespace Assets.Scripts
 
                 if (playerArtifact != null && playerArtifact.name == artifact.name)
                 {
-                    var evap = gameController.evaporate;
                     // Instantiated copies carry the "(Clone)" suffix, so this looks for the
                     // spawned evaporate effect beside this artifact.
-                    var evaporateEffect = base.gameObject.transform.parent.Find(evap.name + "(Clone)");
+                    var evaporateEffect = base.gameObject.transform.parent.Find(gameController.evaporate.name + "(Clone)");
                     var artifactNameText = base.gameObject.transform.parent.GetComponentInChildren<TextMesh>();
 
                     tileSource.clip = artifactRetrieved;

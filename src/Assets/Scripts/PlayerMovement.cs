@@ -242,7 +242,7 @@ namespace Assets.Scripts
                     {
                         // Compares to two decimals because interpolating toward the target may
                         // never land on it exactly. Within about 0.005, it counts as arrived.
-                        if (Math.Round((double)transform.position.z, 2) == Math.Round((double)adjacentTile.transform.position.z, 2))
+                        if (Math.Round(transform.position.z, 2) == Math.Round(adjacentTile.transform.position.z, 2))
                         {
                             EndMovePlayer();                                                       
                         }
@@ -253,7 +253,7 @@ namespace Assets.Scripts
                 {
                     if (adjacentTile != null)
                     {
-                        if (Math.Round((double)transform.position.x, 2) == Math.Round((double)adjacentTile.transform.position.x, 2))
+                        if (Math.Round(transform.position.x, 2) == Math.Round(adjacentTile.transform.position.x, 2))
                         {
                             EndMovePlayer();
                             
